@@ -1,0 +1,10 @@
+using System;
+
+namespace Loyality {
+    public partial class About : System.Web.UI.Page {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

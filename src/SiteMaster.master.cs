@@ -1,0 +1,13 @@
+using System;
+
+namespace Loyality
+{
+    public partial class SiteMaster : System.Web.UI.MasterPage
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+        
+    }
+}
