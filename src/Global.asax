@@ -1,0 +1,1 @@
+<%@ Application Inherits="Loyality.Global" Language="C#" %>
