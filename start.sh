@@ -3,9 +3,14 @@
 set -e
 cd "$(dirname "$0")"
 dotnet build src -v q -nologo
+dotnet build stubs/SqlServer -v q -nologo
+service postgresql start
+runuser -u postgres -- createuser -s root 2>/dev/null || true
+psql -lqt | grep -qw loyality || { createdb loyality && psql -q -v ON_ERROR_STOP=1 loyality <Database/Loyality.sql; }
 mkdir -p run src/App_Data
 [ -s src/App_Data/aspnetdb.sqlite ] || sqlite3 src/App_Data/aspnetdb.sqlite <Database/aspnetdb.sql
-pkill -f fastcgi-mono-server4 || true
-MONO_IOMAP=all setsid fastcgi-mono-server4 /applications=/:src /socket=tcp:127.0.0.1:9000 >run/fastcgi.log 2>&1 &
+pkill -f SqlServer.dll && while pgrep -f SqlServer.dll >/dev/null; do sleep 1; done
+setsid dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll >run/sqlserver.log 2>&1 &
+pgrep -f fastcgi-mono-server4 >/dev/null || MONO_IOMAP=all setsid fastcgi-mono-server4 /applications=/:src /socket=tcp:127.0.0.1:9000 >run/fastcgi.log 2>&1 &
 nginx -p run -c ../nginx.conf -s reload 2>/dev/null || nginx -p run -c ../nginx.conf
 until curl -sf http://127.0.0.1:8080/ >/dev/null; do sleep 1; done

@@ -1,4 +1,6 @@
 using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 // The site started by ../start.sh, used as a browser uses it.
@@ -16,5 +18,14 @@ static class Site
         foreach (var (end, value) in fields)
             form[Regex.Match(html, "name=\"([^\"]*\\$" + end + ")\"").Groups[1].Value] = value;
         return await browser.PostAsync(page, new FormUrlEncodedContent(form));
+    }
+
+    // Calls a page method of Loyality.aspx as its script does: its answer's "d", or its error's Message.
+    public static async Task<JsonElement> Call(string method, object args)
+    {
+        var answer = await Browser().PostAsJsonAsync("Loyality.aspx/" + method, args, JsonSerializerOptions.Default);
+        var json = await answer.Content.ReadFromJsonAsync<JsonElement>();
+        if (!answer.IsSuccessStatusCode) throw new InvalidOperationException(json.GetProperty("Message").GetString());
+        return json.GetProperty("d");
     }
 }

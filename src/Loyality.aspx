@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeBehind="Loyality.aspx.cs" Inherits="Loyality.Loyality" %>
