@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using System.Text;
 using Npgsql;
 
-var db = NpgsqlDataSource.Create(Environment.GetEnvironmentVariable("LOYALITY_PG") ?? "Host=/var/run/postgresql;Database=loyality;Username=root");
+var db = NpgsqlDataSource.Create("Host=/var/run/postgresql;Database=loyality;Username=root");
 byte[] collation = { 9, 4, 0xD0, 0, 0x34 };
 var listener = new TcpListener(IPAddress.Loopback, 1433);
 listener.Start();
@@ -59,7 +59,6 @@ void Rpc(BinaryReader r, BinaryWriter o)
         using var cmd = db.CreateCommand($"select * from {proc}({string.Join(", ", inputs.Select((p, i) => $"{p.Name} => ${i + 1}"))})");
         foreach (var p in inputs) cmd.Parameters.Add(new NpgsqlParameter { Value = p.Value });
         using var reader = cmd.ExecuteReader();
-        var rows = 0;
         if (outputs.Count > 0 && reader.Read())
             foreach (var (ordinal, name) in outputs)
             {
@@ -75,13 +74,13 @@ void Rpc(BinaryReader r, BinaryWriter o)
                 if (IsInt(reader, i)) o.Write(new byte[] { 0x26, 4 }); else NVarChar(o);
                 BVar(o, reader.GetName(i));
             }
-            for (; reader.Read(); rows++)
+            while (reader.Read())
             {
                 o.Write((byte)0xD1);
                 for (var i = 0; i < reader.FieldCount; i++) Cell(o, IsInt(reader, i), reader[i]);
             }
         }
-        Done(o, 0xFE, 0x10, rows);
+        Done(o, 0xFE, 0, 0);
     }
     catch (Exception e)
     {
@@ -121,7 +120,7 @@ void Cell(BinaryWriter o, bool isInt, object value)
 {
     if (isInt) { if (value is int n) { o.Write((byte)4); o.Write(n); } else o.Write((byte)0); return; }
     if (value is DBNull) { o.Write((ushort)0xFFFF); return; }
-    var bytes = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture)!);
+    var bytes = Encoding.Unicode.GetBytes(value is DateOnly date ? date.ToString("yyyy-MM-dd") : Convert.ToString(value, CultureInfo.InvariantCulture)!);
     o.Write((ushort)bytes.Length); o.Write(bytes);
 }
 
