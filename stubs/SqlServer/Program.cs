@@ -30,7 +30,7 @@ void Serve(Stream s)
             Token(o, 0xAD, t => { t.Write((byte)1); t.Write(new byte[] { 0x74, 0, 0, 4 }); BVar(t, "Loyality"); t.Write(16); });
             Token(o, 0xE3, t => { t.Write((byte)4); BVar(t, "4096"); BVar(t, "4096"); });
             Token(o, 0xE3, t => { t.Write((byte)7); t.Write((byte)5); t.Write(collation); t.Write((byte)0); });
-            Done(o, 0xFD, 0, 0);
+            Done(o, 0xFD);
         }
         else if (type == 3)
             Rpc(new BinaryReader(new MemoryStream(message)), o);
@@ -80,14 +80,13 @@ void Rpc(BinaryReader r, BinaryWriter o)
                 for (var i = 0; i < reader.FieldCount; i++) Cell(o, IsInt(reader, i), reader[i]);
             }
         }
-        Done(o, 0xFE, 0, 0);
     }
     catch (Exception e)
     {
         var text = e is PostgresException p ? p.MessageText : e.Message;
         Token(o, 0xAA, t => { t.Write(50000); t.Write((byte)1); t.Write((byte)16); t.Write((short)text.Length); t.Write(Encoding.Unicode.GetBytes(text)); BVar(t, "Loyality"); BVar(t, proc); t.Write(1); });
-        Done(o, 0xFE, 0, 0);
     }
+    Done(o, 0xFE);
 }
 
 object Value(BinaryReader r)
@@ -124,7 +123,7 @@ void Cell(BinaryWriter o, bool isInt, object value)
     o.Write((ushort)bytes.Length); o.Write(bytes);
 }
 
-void Done(BinaryWriter o, byte token, short status, long rows) { o.Write(token); o.Write(status); o.Write((short)0); o.Write(rows); }
+void Done(BinaryWriter o, byte token) { o.Write(token); o.Write(new byte[12]); } // status, command and row count all 0
 
 void Token(BinaryWriter o, byte token, Action<BinaryWriter> body)
 {
