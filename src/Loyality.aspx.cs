@@ -60,8 +60,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -87,8 +87,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -224,8 +224,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -251,8 +251,8 @@ namespace Loyality
            cmd.CommandType = CommandType.StoredProcedure;
            SqlDataAdapter da = new SqlDataAdapter(cmd);
            DataTable dt = new DataTable();
-           da.Fill(dt);
-           con.Close();
+           try { da.Fill(dt); }
+           finally { con.Close(); }
            List<Object> __lo = new List<Object>();
 
            foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -276,8 +276,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -301,8 +301,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -326,8 +326,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -351,8 +351,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -377,8 +377,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)
@@ -402,8 +402,8 @@ namespace Loyality
             cmd.CommandType = CommandType.StoredProcedure;
             SqlDataAdapter da = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            con.Close();
+            try { da.Fill(dt); }
+            finally { con.Close(); }
             List<Object> __lo = new List<Object>();
 
             foreach (DataRow v_temp_dataRow in dt.Rows)

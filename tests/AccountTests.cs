@@ -3,15 +3,15 @@ using Xunit;
 
 public class AccountTests
 {
-    static async Task<(HttpClient, string)> Registered()
+    static async Task<(HttpClient, string)> Registered(string returnUrl = "%2fAbout.aspx", string goesTo = "/About.aspx")
     {
         var browser = Site.Browser();
         var name = "user" + Guid.NewGuid().ToString("N")[..8];
-        var answer = await Site.Postback(browser, "Account/Register.aspx?ReturnUrl=%2fAbout.aspx",
+        var answer = await Site.Postback(browser, "Account/Register.aspx?ReturnUrl=" + returnUrl,
             ("UserName", name), ("Password", "secret#1"), ("ConfirmPassword", "secret#1"), ("Email", name + "@example.org"),
             ("Question", "Colour?"), ("Answer", "Blue"), ("StepNextButtonButton", "Create User"));
         Assert.Equal(HttpStatusCode.Found, answer.StatusCode);
-        Assert.Equal("/About.aspx", answer.Headers.Location!.OriginalString);
+        Assert.Equal(goesTo, answer.Headers.Location!.OriginalString);
         Assert.Contains(answer.Headers.GetValues("Set-Cookie"), c => c.StartsWith(".MONOAUTH="));
         return (browser, name);
     }
@@ -20,8 +20,10 @@ public class AccountTests
         Site.Postback(Site.Browser(), "Account/Login.aspx",
             ("UserName", name), ("Password", password), ("LoginButton", "Log In"));
 
-    [Fact]
-    public async Task RegisterSignsTheNewUserIn() => await Registered();
+    [Theory]
+    [InlineData("%2fAbout.aspx", "/About.aspx")]
+    [InlineData("http%3a%2f%2fexample.org%2f", "/")]
+    public async Task RegisterSignsTheNewUserIn(string returnUrl, string goesTo) => await Registered(returnUrl, goesTo);
 
     [Fact]
     public async Task LogInRefusesAWrongPasswordAndTakesTheRightOne()

@@ -7,7 +7,9 @@ namespace Loyality.Account
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            RegisterUser.ContinueDestinationPageUrl = Request.QueryString["ReturnUrl"];
+            string returnUrl = Request.QueryString["ReturnUrl"];
+            if (returnUrl != null && returnUrl.StartsWith("/") && !returnUrl.StartsWith("//") && !returnUrl.StartsWith("/\\"))
+                RegisterUser.ContinueDestinationPageUrl = returnUrl;
         }
 
         protected void RegisterUser_CreatedUser(object sender, EventArgs e)
