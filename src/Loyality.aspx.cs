@@ -62,17 +62,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
         [System.Web.Services.WebMethod]
@@ -89,17 +89,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
 
@@ -226,17 +226,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
        
@@ -253,17 +253,17 @@ namespace Loyality
            DataTable dt = new DataTable();
            try { da.Fill(dt); }
            finally { con.Close(); }
-           List<Object> __lo = new List<Object>();
+           List<Object> rows = new List<Object>();
 
-           foreach (DataRow v_temp_dataRow in dt.Rows)
+           foreach (DataRow dataRow in dt.Rows)
            {
                Dictionary<String, Object> row = new Dictionary<String, Object>();
-               foreach (DataColumn columnName in dt.Columns)
-                   row[columnName.ColumnName] = v_temp_dataRow[columnName];
+               foreach (DataColumn column in dt.Columns)
+                   row[column.ColumnName] = dataRow[column];
 
-               __lo.Add(row);
+               rows.Add(row);
            }
-           return __lo;
+           return rows;
        }
 
         [System.Web.Services.WebMethod]
@@ -278,17 +278,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
         [System.Web.Services.WebMethod]
@@ -303,17 +303,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
         [System.Web.Services.WebMethod]
@@ -328,17 +328,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
         [System.Web.Services.WebMethod]
@@ -353,17 +353,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
 
         [System.Web.Services.WebMethod]
@@ -379,17 +379,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
         [System.Web.Services.WebMethod]
         public static List<object> ValidateLoyalityPoints(string Flag , string Fromamount)
@@ -404,17 +404,17 @@ namespace Loyality
             DataTable dt = new DataTable();
             try { da.Fill(dt); }
             finally { con.Close(); }
-            List<Object> __lo = new List<Object>();
+            List<Object> rows = new List<Object>();
 
-            foreach (DataRow v_temp_dataRow in dt.Rows)
+            foreach (DataRow dataRow in dt.Rows)
             {
                 Dictionary<String, Object> row = new Dictionary<String, Object>();
-                foreach (DataColumn columnName in dt.Columns)
-                    row[columnName.ColumnName] = v_temp_dataRow[columnName];
+                foreach (DataColumn column in dt.Columns)
+                    row[column.ColumnName] = dataRow[column];
 
-                __lo.Add(row);
+                rows.Add(row);
             }
-            return __lo;
+            return rows;
         }
     }
 }
